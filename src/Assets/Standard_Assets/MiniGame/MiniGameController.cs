@@ -117,6 +117,7 @@ public class MiniGameController : MonoBehaviour
 		GarageCameraController.instance.GetComponent<Camera>().enabled = false;
 		isOpen = true;
 		container.gameObject.SetActive (true);
+		foreach (var piece in GetComponentsInChildren<MiniGamePiece>()) piece.prepare();
 		
 		SharedMenusController.instance.displayMiniGameBG ();
 		

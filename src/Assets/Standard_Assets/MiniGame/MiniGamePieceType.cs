@@ -1,0 +1,1 @@
+public enum MiniGamePieceType { COIN, TICKET, CAR, TIRE }
