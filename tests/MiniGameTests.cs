@@ -57,7 +57,7 @@ public class MiniGameTests {
 		Assert.True(wheel.isBusy);
 		MenuScene.run("call MiniGameController.buttonBackClicked");
 		Assert.True(wheel.container.gameObject.activeSelf);
-		MenuScene.run("wait 10.9");
+		MenuScene.run("wait 10.8");
 		Assert.True(wheel.hasStartedSpinning > 0);
 		playUntil(() => wheel.hasStartedSpinning == 0);
 		Assert.InRange(Time.time, 11, 14.2f);
