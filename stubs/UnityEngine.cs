@@ -329,12 +329,9 @@ namespace UnityEngine {
 			if (!act) {
 				routines.Clear();
 			}
-			if (act && on != live) {
-				live = on;
+			if (live != (act && on)) {
+				live = act && on;
 				send(live ? "OnEnable" : "OnDisable");
-			} else if (!act && live) {
-				live = false;
-				send("OnDisable");
 			}
 		}
 
