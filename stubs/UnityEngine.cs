@@ -43,7 +43,7 @@ namespace UnityEngine {
 		}
 
 		public static IEnumerable<T> live<T>() {
-			return objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<T>()).ToArray();
+			return objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<T>());
 		}
 
 		public static void frame(float deltaTime = 1f / 30) {
@@ -58,7 +58,7 @@ namespace UnityEngine {
 			foreach (MonoBehaviour b in behaviours.Where(b => b.live && b.started)) {
 				b.send("Update");
 			}
-			foreach (MonoBehaviour b in live<MonoBehaviour>()) {
+			foreach (MonoBehaviour b in live<MonoBehaviour>().ToArray()) {
 				foreach (MonoBehaviour.Routine r in b.routines.ToArray()) {
 					if (b.routines.Contains(r) && r.frame < Time.frameCount && Time.time >= r.wake - 0.001f) {
 						b.step(r);

@@ -70,17 +70,13 @@ public class GarageTests {
 		MenuScene.run("call GarageController.buttonNextCarClicked");
 		Assert.Contains("Popup/messageLabel: You don't have enough coins for this item.", MenuScene.run("call GarageController.buttonBuyClicked"));
 		MenuScene.run("click No");
-		Assert.False(FindObjectOfType<PopupController>().containerGO.activeSelf);
+		Assert.False(Object.FindObjectOfType<PopupController>().containerGO.activeSelf);
 		Assert.False(StoreController.instance.containerGO.activeSelf);
 		MenuScene.run("call GarageController.buttonBuyClicked");
 		MenuScene.run("click Yes");
 		Assert.True(StoreController.instance.containerGO.activeSelf);
 		Assert.False(car.isPurchased);
 		Assert.Equal(5000, DataController.instance.coins);
-	}
-
-	static T FindObjectOfType<T>() where T : Object {
-		return Object.FindObjectOfType<T>();
 	}
 
 	[Fact]

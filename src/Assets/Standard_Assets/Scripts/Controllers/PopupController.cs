@@ -12,8 +12,14 @@ public class PopupController : MonoBehaviour {
 	public GameObject buttonPrefab;
 	public Color[] buttonColors;
 
+	static PopupController _instance;
 	static PopupController instance {
-		get { return FindObjectOfType<PopupController>(); }
+		get {
+			if (_instance == null) {
+				_instance = FindObjectOfType<PopupController>();
+			}
+			return _instance;
+		}
 	}
 
 	public static void display(string title, string message) {
