@@ -133,6 +133,17 @@ public class MiniGameTests {
 	}
 
 	[Fact]
+	public void ARimPrizeSkipsAnOwnedCarThatHasEveryRim() {
+		foreach (CarTire tire in ApplicationController.getCarWithModel("Rocket").availableTires) {
+			DataController.instance.setGarageItemPurchased("Rocket", tire);
+		}
+		DataController.instance.setCarPurchased("Cobra", true);
+		for (int i = 0; i < 20; i++) {
+			Assert.Equal("Cobra", MiniGameController.getRandomUnlockedCar().model);
+		}
+	}
+
+	[Fact]
 	public void NoTicketOpensThePopupWhoseBuyAnswersUnpaid() {
 		DataController.instance.tickets = 0;
 		string output = MenuScene.run("call MiniGameController.buttonSwipeClicked");

@@ -251,7 +251,7 @@ public class MiniGameController : MonoBehaviour
 
 			
 			foreach (var tire in item.availableTires) {
-					if (DataController.instance.isGarageItemPurchased(item.model, tire)) {
+					if (!DataController.instance.isGarageItemPurchased(item.model, tire)) {
 				tempData.Add(item);
 				} else {
 
