@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using I2.Loc;
 
@@ -370,27 +369,27 @@ public class GarageController : MonoBehaviour {
       DataController.instance.removeCoins(currentCar.carData.price);
       disablePurchaseBar();
       MenuSoundController.instance.playFromPool(AudioType.UI_PURCHASE);
-      ApplicationController.analytics.LogEvent("Garage", "Car Purchased", currentCar.model, (long)currentCar.carData.price);
+      ApplicationController.analytics.LogEvent("Garage", "Car Purchased", currentCar.model, currentCar.carData.price);
     } else if (currentCar.carData.isPurchased && DataController.instance.coins >= currentGarageItem.price) {
       DataController.instance.setGarageItemPurchased(currentCar.model, currentGarageItem);
       DataController.instance.removeCoins(currentGarageItem.price);
       currentGarageItem.relatedGameObject.transform.FindChild("purchase").gameObject.SetActive(false);
       if (currentGarageItem is CarColor) {
-        ApplicationController.analytics.LogEvent("Garage", "Color Purchased", currentGarageItem.index.ToString(), (long)currentGarageItem.price);
+        ApplicationController.analytics.LogEvent("Garage", "Color Purchased", currentGarageItem.index.ToString(), currentGarageItem.price);
         if (PlayGameServices.isSignedIn()) {
           PlayGameServices.incrementEvent("EVENT_ID_COLOR_PURCHASED", 1);
         }
         lastSelectedUsableColor = (CarColor)currentGarageItem;
         currentCar.carData.lastSelectedColor = (CarColor)currentGarageItem;
       } else if (currentGarageItem is CarDecal) {
-        ApplicationController.analytics.LogEvent("Garage", "Decal Purchased", currentGarageItem.index.ToString(), (long)currentGarageItem.price);
+        ApplicationController.analytics.LogEvent("Garage", "Decal Purchased", currentGarageItem.index.ToString(), currentGarageItem.price);
         if (PlayGameServices.isSignedIn()) {
           PlayGameServices.incrementEvent("EVENT_ID_DECAL_PURCHASED", 1);
         }
         lastSelectedUsableDecal = (CarDecal)currentGarageItem;
         currentCar.carData.lastSelectedDecal = (CarDecal)currentGarageItem;
       } else if (currentGarageItem is CarTire) {
-        ApplicationController.analytics.LogEvent("Garage", "Tire Purchased", currentGarageItem.index.ToString(), (long)currentGarageItem.price);
+        ApplicationController.analytics.LogEvent("Garage", "Tire Purchased", currentGarageItem.index.ToString(), currentGarageItem.price);
         if (PlayGameServices.isSignedIn()) {
           PlayGameServices.incrementEvent("EVENT_ID_TIRE_PURCHASED", 1);
         }
@@ -402,9 +401,9 @@ public class GarageController : MonoBehaviour {
     } else {
       PopupController.display(ScriptLocalization.error, ScriptLocalization.notenoughcoinsforitem);
       PopupController.addButton(ScriptLocalization.no, null, PopupButtonColor.GRAY);
-      PopupController.addButton(ScriptLocalization.yes, new UnityAction(() => {
+      PopupController.addButton(ScriptLocalization.yes, () => {
         StoreController.instance.display();
-      }), PopupButtonColor.YELLOW);
+      }, PopupButtonColor.YELLOW);
     }
   }
 
@@ -490,9 +489,9 @@ public class GarageController : MonoBehaviour {
   void displayInsufficentCreditsForUpgradeMessage() {
     PopupController.display(ScriptLocalization.error, ScriptLocalization.notenoughcoinsforupgrade);
     PopupController.addButton(ScriptLocalization.no, null, PopupButtonColor.GRAY);
-    PopupController.addButton(ScriptLocalization.yes, new UnityAction(() => {
+    PopupController.addButton(ScriptLocalization.yes, () => {
       StoreController.instance.display();
-    }), PopupButtonColor.YELLOW);
+    }, PopupButtonColor.YELLOW);
   }
 
   void updateCarUpgrades() {
@@ -546,8 +545,7 @@ public class GarageController : MonoBehaviour {
   }
 
   void updateCarColors() {
-    int i = colorsTab.container.transform.childCount;
-    for (int j = i - 1; j >= 0; j--) {
+    for (int j = colorsTab.container.transform.childCount - 1; j >= 0; j--) {
       Destroy(colorsTab.container.transform.GetChild(j).gameObject);
     }
     for (int j = 0; j < currentCar.carData.availableColors.Length; j++) {
@@ -573,8 +571,7 @@ public class GarageController : MonoBehaviour {
 
   void updateCarTires() {
     Transform container = tiresTab.container.transform.GetChild(0);
-    int i = container.childCount;
-    for (int j = i - 1; j >= 0; j--) {
+    for (int j = container.childCount - 1; j >= 0; j--) {
       Destroy(container.GetChild(j).gameObject);
     }
     for (int j = 0; j < currentCar.carData.availableTires.Length; j++) {
@@ -600,8 +597,7 @@ public class GarageController : MonoBehaviour {
 
   void updateCarDecals() {
     Transform container = decalsTab.container.transform.GetChild(0);
-    int i = container.childCount;
-    for (int j = i - 1; j >= 0; j--) {
+    for (int j = container.childCount - 1; j >= 0; j--) {
       Destroy(container.GetChild(j).gameObject);
     }
     for (int j = 0; j < currentCar.carData.availableDecals.Length; j++) {
@@ -650,7 +646,7 @@ public class GarageController : MonoBehaviour {
       if (!keyboard.active) {
         keyboard = null;
         GarageCameraController.instance.setCameraType(CameraType.GARAGE);
-        ApplicationController.analytics.LogEvent("Garage", "Plate Changed", currentCar.plate, 0L);
+        ApplicationController.analytics.LogEvent("Garage", "Plate Changed", currentCar.plate, 0);
       }
     }
   }
