@@ -234,7 +234,7 @@ public class MiniGameController : MonoBehaviour
 			handSpeed = Mathf.Clamp(handSpeed, -12, -1);
 		}
 		topSpeed = UnityEngine.Random.Range(-12f,-8f);
-		hasStartedSpinning = UnityEngine.Time.time;
+		hasStartedSpinning = Time.time;
 		totalSpinDuration = UnityEngine.Random.Range(11f,14f);
 		spinEndTime = hasStartedSpinning + totalSpinDuration;
 		winningPiece = chooseWinningPiece ();
@@ -248,17 +248,12 @@ public class MiniGameController : MonoBehaviour
 		var tempData = new List<CarData>();
 		foreach (var item in ApplicationController.instance.cars) {
 			if (item.isPurchased) {
-
-			
-			foreach (var tire in item.availableTires) {
+				foreach (var tire in item.availableTires) {
 					if (!DataController.instance.isGarageItemPurchased(item.model, tire)) {
-				tempData.Add(item);
-				} else {
-
+						tempData.Add(item);
+					}
 				}
-				}
-
-			} 
+			}
 		}
 		if (tempData.Count == 0) {
 			return ApplicationController.instance.cars[0];
@@ -272,7 +267,6 @@ public class MiniGameController : MonoBehaviour
 		foreach (var tire in car.availableTires) {
 			if (!DataController.instance.isGarageItemPurchased(car.model, tire)) {
 				tempData.Add(tire);
-			} else {
 			}
 		}
 		if (tempData.Count == 0) {
@@ -365,9 +359,7 @@ public class MiniGameController : MonoBehaviour
 				swipeStartTransformPosX = pieces.position.x;
 				swipeStartWorldPosX = MenuController.instance.menuCamera.ScreenToWorldPoint( new Vector3(Input.mousePosition.x, Input.mousePosition.y, 1.247f)).x;
 			} else if (isSwipeStarted == true && Input.GetMouseButton(0) == true) {
-				var tempPos = MenuController.instance.menuCamera.ScreenToWorldPoint( new Vector3(Input.mousePosition.x, Input.mousePosition.y, 1.247f));
-				var newWorldPosX = tempPos.x;
-				var difference = newWorldPosX - swipeStartWorldPosX;
+				var difference = MenuController.instance.menuCamera.ScreenToWorldPoint( new Vector3(Input.mousePosition.x, Input.mousePosition.y, 1.247f)).x - swipeStartWorldPosX;
 				lastSpeeds.Add(difference);
 				if (lastSpeeds.Count > 10) {
 					lastSpeeds.RemoveAt(0);
@@ -388,7 +380,7 @@ public class MiniGameController : MonoBehaviour
 		
 		if (hasStartedSpinning > 0) {
 
-			if (UnityEngine.Time.time < spinEndTime) {
+			if (Time.time < spinEndTime) {
 				var lastPos = pieces.anchoredPosition.x;
 				pieces.anchoredPosition = new Vector2(( wheelAnimation.Evaluate((Time.time-hasStartedSpinning)/(totalSpinDuration))*-1 *(finalPos + startPos)+startPos)% totalLength, pieces.anchoredPosition.y);
 				currentWheelVelocity = (lastPos-pieces.anchoredPosition.x)/Time.deltaTime;
