@@ -68,13 +68,13 @@ public class MiniGameController : MonoBehaviour
 
 	private MiniGamePiece chooseWinningPiece()
 	{
-		var tempArray = new List<MiniGamePieceData>();
+		var weightedPieceDatas = new List<MiniGamePieceData>();
 		for (var i = 0; i < pieceDatas.Length; i++) {
 			for (var j =0; j< pieceDatas[i].realCount; j ++) {
-				tempArray.Add(pieceDatas[i]);
+				weightedPieceDatas.Add(pieceDatas[i]);
 			}
 		}
-		var chosenPieceData = tempArray[ UnityEngine.Random.Range(0, tempArray.Count)];
+		var chosenPieceData = weightedPieceDatas[ UnityEngine.Random.Range(0, weightedPieceDatas.Count)];
 
 		var pieces = GetComponentsInChildren<MiniGamePiece>();
 
@@ -87,9 +87,9 @@ public class MiniGameController : MonoBehaviour
 		}
 
 		for (var i = 0; i < pieces.Length; i++) {
-			var tempPiece = pieces[i];
-			if (tempPiece.data.type == chosenPieceData.type && tempPiece.data.amount == chosenPieceData.amount) {
-				return tempPiece;
+			var piece = pieces[i];
+			if (piece.data.type == chosenPieceData.type && piece.data.amount == chosenPieceData.amount) {
+				return piece;
 			}
 		}
 
@@ -222,15 +222,15 @@ public class MiniGameController : MonoBehaviour
 		isBusy = true;
 		DataController.instance.tickets--;
 
-		var avgSpeed = 0f;
+		var speedSum = 0f;
 
 		foreach (var item in lastSpeeds) {
-			avgSpeed += item;
+			speedSum += item;
 		}
 
 		var handSpeed = 0f;
 		if (lastSpeeds.Count > 0) {
-			handSpeed = avgSpeed / lastSpeeds.Count;
+			handSpeed = speedSum / lastSpeeds.Count;
 			handSpeed = Mathf.Clamp(handSpeed, -12, -1);
 		}
 		topSpeed = UnityEngine.Random.Range(-12f,-8f);
@@ -245,34 +245,34 @@ public class MiniGameController : MonoBehaviour
 
 	public static CarData getRandomUnlockedCar()
 	{		
-		var tempData = new List<CarData>();
+		var carsByLockedTire = new List<CarData>();
 		foreach (var item in ApplicationController.instance.cars) {
 			if (item.isPurchased) {
 				foreach (var tire in item.availableTires) {
 					if (!DataController.instance.isGarageItemPurchased(item.model, tire)) {
-						tempData.Add(item);
+						carsByLockedTire.Add(item);
 					}
 				}
 			}
 		}
-		if (tempData.Count == 0) {
+		if (carsByLockedTire.Count == 0) {
 			return ApplicationController.instance.cars[0];
 		}
-		return tempData[UnityEngine.Random.Range(0, tempData.Count)];
+		return carsByLockedTire[UnityEngine.Random.Range(0, carsByLockedTire.Count)];
 	}
 
 	public static CarTire getRandomLockedTireForCar(CarData car)
 	{
-		var tempData = new List<CarTire>();
+		var lockedTires = new List<CarTire>();
 		foreach (var tire in car.availableTires) {
 			if (!DataController.instance.isGarageItemPurchased(car.model, tire)) {
-				tempData.Add(tire);
+				lockedTires.Add(tire);
 			}
 		}
-		if (tempData.Count == 0) {
+		if (lockedTires.Count == 0) {
 			return car.availableTires[car.availableTires.Length-1];
 		}
-		return tempData[UnityEngine.Random.Range(0, tempData.Count)];
+		return lockedTires[UnityEngine.Random.Range(0, lockedTires.Count)];
 	}
 
 	public static CarData getNextLockedCar()
